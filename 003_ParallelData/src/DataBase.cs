@@ -1,0 +1,6 @@
+namespace CalviTec.Devices.DataBase {
+    class DataBase {
+        public DataBase() {
+        }
+    }
+}
