@@ -48,7 +48,6 @@ namespace CalviTec
             // 
             // serialPort1
             // 
-            this.serialPort1.DiscardNull = true;
             this.serialPort1.PortName = "COM4";
             // 
             // tcpServer1
@@ -141,7 +140,7 @@ namespace CalviTec
         /// <param name="str"></param>
         public void PrintError(string m, params object[] args)
         {
-            MessageEventArgs e = new MessageEventArgs(string.Format(m, args), States.ERROR);
+            MessageEventArgs e = new MessageEventArgs(string.Format(m, args), States.Error);
             if (messageHandler != null) messageHandler(this, e);
         }
 
@@ -162,7 +161,7 @@ namespace CalviTec
         /// <param name="str"></param>
         public void PrintDebug(string m, params object[] args)
         {
-            MessageEventArgs e = new MessageEventArgs(string.Format(m, args), States.DEBUG);
+            MessageEventArgs e = new MessageEventArgs(string.Format(m, args), States.Debug);
             if (messageHandler != null) messageHandler(this, e);
         }
         #endregion

@@ -4,7 +4,6 @@ namespace CalviTec
     using System.Net.Sockets;
     using System.Text.RegularExpressions;
     using System.Threading;
-    using QUAMEVIKCommunication.Message;
 
     public class ClientThread
     {

@@ -4,8 +4,6 @@ namespace CalviTec
     using System;
     using System.Net.Sockets;
     using System.Windows.Forms;
-    using Core;
-    using QUAMEVIKCommunication.Message;
 
     #endregion
 

@@ -2,11 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using ParallelData;
-using CalviTec.Message;
-using CalviTec.Packets;
 using System.Text.RegularExpressions;
-using CalviTec.TCPServer;
 
 namespace CalviTec.Devices {
     public class ControlBase : UserControl {
@@ -16,8 +12,8 @@ namespace CalviTec.Devices {
         private ReadHandler readHandler;
         private WriteHandler writeHandler;
         private MessageHandler messageEventHandler;
-        public TCPServer.TCPServer serverControl;
-        public CalviTec.Message.Message messageControl;
+        public TCPServer serverControl;
+        public CalviTec.Message messageControl;
         private string label = "";
         private string device = "";
 
@@ -88,7 +84,7 @@ namespace CalviTec.Devices {
             this.groupBox1.Text = label;
         }
 
-        public ControlBase(string device, string label, TCPServer.TCPServer server, CalviTec.Message.Message message) {
+        public ControlBase(string device, string label, TCPServer server, CalviTec.Message message) {
             components = null;
             this.label = "";
             this.device = "";

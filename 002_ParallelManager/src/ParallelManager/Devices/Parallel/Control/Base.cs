@@ -22,12 +22,12 @@ namespace CalviTec.Devices.Parallel.Control
         private const string STR_CLOSE_DEVICE_ERROR = "デバイスの切断に失敗しました:{0}";
         private const string STR_RESET_DEVICE = "デバイスをリセットしました:{0}";
         private const string STR_RESET_DEVICE_ERROR = "デバイスのリセットに失敗しました:{0}";
-        private const string STR_SETTING_PORT = "IO設定に成功しました:{0:XX}";
-        private const string STR_SETTING_PORT_ERROR = "IO設定に失敗しました:{0:XX}";
-        private const string STR_OUT_PORT = "出力に成功しました:{0:XX}";
-        private const string STR_OUT_PORT_ERROR = "出力に失敗しました:{0:XX}";
-        private const string STR_IN_PORT = "入力に成功しました:{0:XX}";
-        private const string STR_IN_PORT_ERROR = "入力に失敗しました:{0:XX}";
+        private const string STR_SETTING_PORT = "IO設定に成功しました:{0:X2}";
+        private const string STR_SETTING_PORT_ERROR = "IO設定に失敗しました:{0:X2}";
+        private const string STR_OUT_PORT = "出力に成功しました:{0:X2}";
+        private const string STR_OUT_PORT_ERROR = "出力に失敗しました:{0:X2}";
+        private const string STR_IN_PORT = "入力に成功しました:{0:X2}";
+        private const string STR_IN_PORT_ERROR = "入力に失敗しました:{0:X2}";
 
         private enum FT_DEVICE_TYPES
         {
