@@ -37,11 +37,13 @@ namespace Parallel.Tests
                 server.AddReadHandler((s, e) => { if (e.Args != null) lock (read) read.Add(e.Args); });
                 h.Find<ComboBox>("comboBoxDelimiterItem").SelectedIndex = 1;   // \t
                 h.Find<ComboBox>("comboBoxDelimiterLine").SelectedIndex = 2;   // \n
+                h.Find<CheckBox>("checkBoxDebug").Checked = true;
                 int port = h.StartServer();
                 Assert.False(h.Find<Button>("buttonServerStart").Enabled);
 
                 using (Client c = Client.Connect(h, port))
                 {
+                    Assert.True(Harness.Pump(() => h.Messages.Contains("クライアント(1)が接続しました．")), h.Messages);
                     // a line may come in pieces; each whole line is split by the item delimiter
                     c.Send("a\tb\nc\t");
                     c.Send("d\n");
@@ -53,7 +55,8 @@ namespace Parallel.Tests
                     Assert.True(Harness.Pump(() => c.Received == "x\ty\n"), c.Received);
 
                     h.Find<Button>("buttonServerStop").PerformClick();
-                    Assert.True(Harness.Pump(() => c.Closed && h.Messages.Contains("サーバーを停止しました．")), h.Messages);
+                    Assert.True(Harness.Pump(() => c.Closed && h.Messages.Contains("サーバーを停止しました．")
+                                                   && h.Messages.Contains("クライアント(1)が切断しました．")), h.Messages);
                     Assert.True(h.Find<Button>("buttonServerStart").Enabled);
                 }
             }
