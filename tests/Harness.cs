@@ -51,7 +51,7 @@ namespace Parallel.Tests
 
         public T Find<T>(string name) where T : Control
         {
-            return (T)Form.Controls.Find(name, true)[0];
+            return Part<T>(Form, name);
         }
 
         public string Messages
