@@ -146,6 +146,8 @@ namespace Parallel.Tests
                 h.AddDevice("FT0003", 255);
                 c.Send("Parallel,Attach,0\r\n");
                 Assert.True(Harness.Pump(() => h.DevicePanels().Length == 3 && c.Received.Contains("Parallel,Attach,FT0003\r\n")), h.Messages);
+                c.Send("Parallel,Out,FT0003,1,1\r\n");   // the client is still served, the new device too
+                Assert.True(Harness.Pump(() => h.Levels("FT0003") == 2), h.Messages);
             }
         }
 

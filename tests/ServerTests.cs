@@ -63,6 +63,40 @@ namespace Parallel.Tests
         }
 
         [Fact]
+        public void J2_ClientPastTheTenHeldAndAllOnStopAreClosed()
+        {
+            using (Harness h = new Harness())
+            {
+                h.Start();
+                int port = h.StartServer();
+                TCPServer server = h.Find<TCPServer>("tcpServer1");
+                List<Client> held = new List<Client>();
+                try
+                {
+                    for (int i = 1; i <= 10; i++)
+                    {
+                        held.Add(new Client(port));
+                        int id = i;
+                        Assert.True(Harness.Pump(() => server.GetClient(id) != null));
+                    }
+                    using (Client eleventh = new Client(port))
+                    {
+                        Assert.True(Harness.Pump(() => eleventh.Closed), "the eleventh client is left open");
+                        Assert.False(held[9].Closed);
+                    }
+
+                    // 停止 closes every one of the ten
+                    h.Find<Button>("buttonServerStop").PerformClick();
+                    Assert.True(Harness.Pump(() => held.TrueForAll(c => c.Closed)), "clients left open after stop");
+                }
+                finally
+                {
+                    foreach (Client c in held) c.Dispose();
+                }
+            }
+        }
+
+        [Fact]
         public void J2_StartOnPortInUseReportsFailure()
         {
             using (Harness h = new Harness())

@@ -134,7 +134,7 @@ namespace CalviTec
                         if (binaryMode == BinaryModes.On)
                         {
                             buff = new Byte[binaryLength + 1];
-                            len = stream.Read(buff, 0, binaryLength);
+                            len = stream.Read(buff, 0, binaryLength - binaryPosition);
                         }
                         else
                         {
@@ -146,7 +146,7 @@ namespace CalviTec
                     {
                         break;
                     }
-                    if ((len == 0) || ((len == 1) && (buff[0] == 0))) break;
+                    if ((len == 0) || ((len == 1) && (buff[0] == 0) && (binaryMode != BinaryModes.On))) break;
 
                     if (binaryMode == BinaryModes.On)
                     {
@@ -299,10 +299,10 @@ namespace CalviTec
             {
                 if (m.Success)
                 {
-                    binaryMode = BinaryModes.On;
                     binaryLength = int.Parse(args[1]);
                     binaryBytes = new byte[binaryLength];
                     binaryPosition = 0;
+                    binaryMode = BinaryModes.On;
 
                     return true;
                 }
@@ -326,9 +326,10 @@ namespace CalviTec
             if (splitted == null) return;
 
             ServerEventArgs args = new ServerEventArgs(splitted, clientID);
-            try
+            // ハンドラが処理中にハンドラを追加しても良いように，複製を順に呼ぶ
+            foreach (ReadHandler handler in new System.Collections.ArrayList(server.readHandlerHolder.Values))
             {
-                foreach (ReadHandler handler in server.readHandlerHolder.Values)
+                try
                 {
                     if (handler != null)
                     {
@@ -336,8 +337,11 @@ namespace CalviTec
                         handler(this, args);
                     }
                 }
+                catch (Exception e)
+                {
+                    server.PrintError(e.Message);
+                }
             }
-            catch { }
         }
 
         /// <summary>

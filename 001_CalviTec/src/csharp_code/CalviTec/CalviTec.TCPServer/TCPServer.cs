@@ -195,7 +195,7 @@ namespace CalviTec
 			// 
 			this.numericUpDownPort.Location = new System.Drawing.Point(102, 48);
 			this.numericUpDownPort.Maximum = new System.Decimal(new int[] {
-																			  65536,
+																			  65535,
 																			  0,
 																			  0,
 																			  0});
@@ -368,7 +368,7 @@ namespace CalviTec
                             this.comboBoxIP.SelectedItem = this.comboBoxIP.Text = this.comboBoxIP.Items[0].ToString();
                             this.ipAddress = IPAddress.Parse(this.comboBoxIP.SelectedItem.ToString());
                         }else{
-                            this.ipAddress = IPAddress.Parse(this.comboBoxIP.SelectedItem.ToString());
+                            this.ipAddress = IPAddress.Parse(this.comboBoxIP.Text);
                         }
                 }else{
                     this.ipAddress = IPAddress.Parse(LOCAL_IP);
@@ -469,6 +469,8 @@ namespace CalviTec
 						}
 						PrintDebug("クライアント({0})が接続しました．",clientID);
 						Thread.Sleep(100);
+					}else{
+						client.Close();
 					}
 				}
 			}catch(SocketException){
@@ -527,7 +529,7 @@ namespace CalviTec
 
 			try{
                 // all clients applely
-                foreach(ClientThread client in clientHolder.Values) {
+                foreach(ClientThread client in new ArrayList(clientHolder.Values)) {
                     try{ client.Dispose(); } catch{ }
                 }
             }catch{
@@ -647,7 +649,7 @@ namespace CalviTec
 				line = sr.ReadLine();
 				comboBoxDelimiterLine.Text = line;
 				line = sr.ReadLine();
-				tmp = line.Split("\t".ToCharArray());
+				if (line != null) tmp = line.Split("\t".ToCharArray());
 			}catch(Exception e){
 				PrintError(e.Message);
 			}finally{
