@@ -112,9 +112,7 @@ namespace CalviTec.Devices {
         /// <returns></returns>
         public bool CheckLabel(string label) {
             // 설정된 Label과 일치하는지 검사한다.
-            Match m = Regex.Match(this.label, label,
-               RegexOptions.IgnoreCase);
-            if (m.Success) return true;
+            if (string.Equals(this.label, label, StringComparison.OrdinalIgnoreCase)) return true;
             else return false;
         }
 

@@ -192,7 +192,7 @@ namespace CalviTec.Devices.Parallel.Control
         /// <returns></returns>
         public bool CheckAddress(string serialNumber)
         {
-            if (Regex.Match(serialNumber, this.serialNumber, RegexOptions.IgnoreCase).Success)
+            if (string.Equals(serialNumber, this.serialNumber, StringComparison.OrdinalIgnoreCase))
                 return true;
 
             return false;
@@ -396,6 +396,7 @@ namespace CalviTec.Devices.Parallel.Control
                 if (FT_Close(handle) == FT_STATUS.FT_OK)
                 {
                     flag = true;
+                    handle = 0;
                 }
             }
             catch (Exception ex)
@@ -440,6 +441,7 @@ namespace CalviTec.Devices.Parallel.Control
 
             if (flag == true)
             {
+                ChangeGuiState(GuiStates.Open);
                 SetIOMode();
                 PrintMessage(STR_RESET_DEVICE, serialNumber);
             }
@@ -998,7 +1000,7 @@ namespace CalviTec.Devices.Parallel.Control
         #region イベント/コンポーネントの初期化
         protected override void Dispose(bool disposing)
         {
-            Close();
+            if (handle != 0) Close();
             SaveSetting();
             if (disposing && (components != null))
             {
@@ -1418,6 +1420,11 @@ namespace CalviTec.Devices.Parallel.Control
             this.numericUpDownInterval.Location = new System.Drawing.Point(323, 23);
             this.numericUpDownInterval.Maximum = new decimal(new int[] {
             1000,
+            0,
+            0,
+            0});
+            this.numericUpDownInterval.Minimum = new decimal(new int[] {
+            1,
             0,
             0,
             0});
