@@ -36,6 +36,10 @@ namespace Parallel.Tests
                     h.Find<Button>("buttonScan").PerformClick();
                     Harness.Pump(() => false, 300);
                     Assert.Equal(2, h.DevicePanels().Length);
+                    // the shown devices are used again: no second opener, clients told again
+                    Assert.DoesNotContain("デバイスの接続に失敗しました", h.Messages);
+                    string attach = "Parallel,Attach,FT0001\r\nParallel,Attach,FT0002\r\n";
+                    Assert.True(Harness.Pump(() => c.Received == attach + attach), c.Received);
                 }
             }
         }
@@ -74,6 +78,12 @@ namespace Parallel.Tests
                 Assert.True(Harness.Part<Button>(device, "buttonOpen").Enabled);
                 Assert.False(device.Reset());   // closed: the driver refuses the handle
                 Assert.True(Harness.Pump(() => h.Messages.Contains("[エラー] デバイスのリセットに失敗しました:FT0001")), h.Messages);
+
+                // the polling period can't go down to 0, which the timer refuses
+                NumericUpDown interval = Harness.Part<NumericUpDown>(device, "numericUpDownInterval");
+                interval.Value = 1;
+                interval.DownButton();
+                Assert.Equal(1, interval.Value);
 
                 Harness.Part<Button>(device, "buttonOpen").PerformClick();
                 Assert.True(Harness.Part<Button>(device, "buttonClose").Enabled);

@@ -126,12 +126,22 @@ namespace CalviTec.Devices.Parallel.Control
                 {
                     for (int i = 0; i < list.Count; i++)
                     {
-                        Base control = new Base((string)list[i]);
-                        StartControl(control);
-
-                        if (autoConnect)
+                        // 表示済みのデバイスはそのまま使う
+                        Base control = null;
+                        foreach (System.Windows.Forms.Control shown in Controls)
                         {
-                            control.Open();
+                            if (shown is Base && ((Base)shown).CheckAddress((string)list[i])) control = (Base)shown;
+                        }
+
+                        if (control == null)
+                        {
+                            control = new Base((string)list[i]);
+                            StartControl(control);
+
+                            if (autoConnect)
+                            {
+                                control.Open();
+                            }
                         }
 
                         // 端末へ送信
@@ -151,9 +161,10 @@ namespace CalviTec.Devices.Parallel.Control
                     return false;
                 }
             }
-            catch
+            catch (Exception exc)
             {
                 PrintError(STR_ADD_DEVICE_ERROR);
+                PrintError(exc.Message);
                 return false;
             }
         }
