@@ -465,7 +465,7 @@ namespace CalviTec.Devices.Parallel.Control
         #region 設定保存
         private string GetSettingFile()
         {
-            string filePath = "setting\\" + string.Format("{0}_{1}.txt", SETTING_HEADER, serialNumber);
+            string filePath = SETTING_DIR + "\\" + string.Format("{0}_{1}.txt", SETTING_HEADER, serialNumber);
 
             return filePath;
         }
@@ -530,25 +530,25 @@ namespace CalviTec.Devices.Parallel.Control
                 {
                     file = new System.IO.StreamReader(filePath);
 
-                    string ret = null;
-                    string[] retSplit = null;
+                    string line = null;
+                    string[] items = null;
 
-                    ret = file.ReadLine();
-                    retSplit = ret.Split("\t".ToCharArray());
+                    line = file.ReadLine();
+                    items = line.Split("\t".ToCharArray());
 
                     for (int i = 0; i < comboBoxIOs.Length; i++)
                     {
                         //combobox0
-                        comboBoxIOs[i].SelectedItem = retSplit[i];
+                        comboBoxIOs[i].SelectedItem = items[i];
                     }
 
-                    ret = file.ReadLine();
-                    retSplit = ret.Split("\t".ToCharArray());
+                    line = file.ReadLine();
+                    items = line.Split("\t".ToCharArray());
 
                     for (int i = 0; i < checkBoxIOs.Length; i++)
                     {
                         //checkbox0
-                        checkBoxIOs[i].Checked = bool.Parse(retSplit[i]);
+                        checkBoxIOs[i].Checked = bool.Parse(items[i]);
                     }
                 }
             }
@@ -742,7 +742,7 @@ namespace CalviTec.Devices.Parallel.Control
         {
             byte[] txBuffer = new byte[1];
             FT_STATUS ftStatus;
-            UInt32 bpw = 0;
+            UInt32 bytesWritten = 0;
             bool flag = false;
 
             if (guiState != GuiStates.Open)
@@ -764,7 +764,7 @@ namespace CalviTec.Devices.Parallel.Control
                 {
                     fixed (byte* lpBuffer = txBuffer)
                     {
-                        ftStatus = FT_Write(handle, lpBuffer, (uint)txBuffer.Length, &bpw);
+                        ftStatus = FT_Write(handle, lpBuffer, (uint)txBuffer.Length, &bytesWritten);
                     }
                 }
 
@@ -870,9 +870,7 @@ namespace CalviTec.Devices.Parallel.Control
 
             if (flag) data = 1;
 
-            Data.Base data_base = new Data.Base("In", serialNumber, port, data);
-            string[] text = data_base.ToArray();
-            CreateServerWriteEvent(text);
+            CreateServerWriteEvent(new Data.Base("In", serialNumber, port, data).ToArray());
         }
 
         public override void OnServerReadEvent(object sender, ServerEventArgs e)
@@ -882,30 +880,30 @@ namespace CalviTec.Devices.Parallel.Control
                 if (CheckAddress(e.Args))
                 {
 
-                    Data.Base data_out = Data.Base.Parse(e.Args);
+                    Data.Base parsedArgs = Data.Base.Parse(e.Args);
 
-                    if (data_out != null)
+                    if (parsedArgs != null)
                     {
-                        if (data_out.State == "Dettach")
+                        if (parsedArgs.State == "Dettach")
                         {
                             Dettach(true);
                         }
-                        else if (data_out.State == "Out" && data_out.Port >= 0 && data_out.Port < comboBoxIOs.Length)
+                        else if (parsedArgs.State == "Out" && parsedArgs.Port >= 0 && parsedArgs.Port < comboBoxIOs.Length)
                         {
-                            if (comboBoxIOs[data_out.Port].SelectedItem.ToString() == "Out")
+                            if (comboBoxIOs[parsedArgs.Port].SelectedItem.ToString() == "Out")
                             {
-                                if (data_out.Data == 1)
-                                    checkBoxIOs[data_out.Port].Checked = true;
+                                if (parsedArgs.Data == 1)
+                                    checkBoxIOs[parsedArgs.Port].Checked = true;
                                 else
-                                    checkBoxIOs[data_out.Port].Checked = false;
+                                    checkBoxIOs[parsedArgs.Port].Checked = false;
                             }
                         }
-                        else if (data_out.State == "Set" && data_out.Port >= 0 && data_out.Port < comboBoxIOs.Length)
+                        else if (parsedArgs.State == "Set" && parsedArgs.Port >= 0 && parsedArgs.Port < comboBoxIOs.Length)
                         {
-                            if (data_out.Data == 1)
-                                comboBoxIOs[data_out.Port].SelectedItem = "Out";
+                            if (parsedArgs.Data == 1)
+                                comboBoxIOs[parsedArgs.Port].SelectedItem = "Out";
                             else
-                                comboBoxIOs[data_out.Port].SelectedItem = "In";
+                                comboBoxIOs[parsedArgs.Port].SelectedItem = "In";
                         }
                     }
                 }
@@ -930,9 +928,7 @@ namespace CalviTec.Devices.Parallel.Control
             {
                 case "Attach":
                 case "Dettach":
-                    Data.Base data_in = new Data.Base(state, serialNumber);
-                    string[] vs = data_in.ToArray();
-                    CreateServerWriteEvent(vs);
+                    CreateServerWriteEvent(new Data.Base(state, serialNumber).ToArray());
                     break;
                 default:
                     break;
@@ -948,8 +944,7 @@ namespace CalviTec.Devices.Parallel.Control
         #region デバイス検索
         unsafe static public ArrayList GetDeviceAll()
         {
-            bool flag = false;
-            ArrayList device_list = new ArrayList();
+            ArrayList deviceList = new ArrayList();
             int[] numDevs = new int[1];
             FT_STATUS ftStatus;
 
@@ -974,7 +969,7 @@ namespace CalviTec.Devices.Parallel.Control
                     byte[] buffer = new byte[20];
                     fixed (byte* pvArg2 = buffer)
                     {
-                        ftStatus = FT_ListDevices(i, pvArg2, FT_LIST_BY_INDEX | 0x1);  // デバイスのシリアル番号取得
+                        ftStatus = FT_ListDevices(i, pvArg2, FT_LIST_BY_INDEX | FT_OPEN_BY_SERIAL_NUMBER);  // デバイスのシリアル番号取得
                     }
 
                     if (ftStatus != FT_STATUS.FT_OK)
@@ -982,11 +977,11 @@ namespace CalviTec.Devices.Parallel.Control
                         return null;
                     }
 
-                    string vs = System.Text.Encoding.ASCII.GetString(buffer);
-                    vs = Regex.Replace(vs, @"\0", "");
-                    device_list.Add(vs);
+                    string serial = System.Text.Encoding.ASCII.GetString(buffer);
+                    serial = Regex.Replace(serial, @"\0", "");
+                    deviceList.Add(serial);
                 }
-                return device_list;
+                return deviceList;
             }
             catch
             {
