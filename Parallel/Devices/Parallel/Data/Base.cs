@@ -79,19 +79,19 @@ namespace CalviTec.Devices.Parallel.Data {
         }
         public static Base Parse(string[] args) {
             try {
-                Base pr = null;
-                string t = args[1];
-                string s = args[2];
+                Base parsed = null;
+                string state = args[1];
+                string serial = args[2];
                 if (args.Length < 4) {
-                    pr = new Base(t, s);
+                    parsed = new Base(state, serial);
                 }
                 else {
-                    int p = int.Parse(args[3]);
-                    int d = int.Parse(args[4]);
-                    pr = new Base(t, s, p, d);
+                    int port = int.Parse(args[3]);
+                    int data = int.Parse(args[4]);
+                    parsed = new Base(state, serial, port, data);
                 }
 
-                return pr;
+                return parsed;
             }
             catch (Exception) {
                 return null;
