@@ -37,12 +37,12 @@ namespace CalviTec.Devices {
             this.groupBox1.TabStop = false;
             this.groupBox1.Text = "groupBox1";
             // 
-            // Base
+            // ControlBase
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.Controls.Add(this.groupBox1);
-            this.Name = "Base";
+            this.Name = "ControlBase";
             this.Size = new System.Drawing.Size(212, 88);
             this.ResumeLayout(false);
         }
@@ -130,9 +130,7 @@ namespace CalviTec.Devices {
         }
 
         protected void CreateServerWriteEvent(String[] args) {
-            ServerEventArgs args2 = new ServerEventArgs(args);
-
-            writeHandler(this, args2);
+            writeHandler(this, new ServerEventArgs(args));
         }
 
         /// <summary>
